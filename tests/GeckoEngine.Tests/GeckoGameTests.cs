@@ -1,5 +1,7 @@
 using GeckoEngine.Drawables.Shapes;
+using GeckoEngine.Extensions;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace GeckoEngine.Tests;
@@ -20,5 +22,18 @@ public class GeckoGameTests
         Assert.Equal(Color.Red, game.PixelAt(25, 40));
         Assert.Equal(Color.CornflowerBlue, game.PixelAt(25, 70));
         Assert.Equal(Color.CornflowerBlue, game.PixelAt(50, 40));
+    }
+
+    [Fact]
+    public void GetRenderTargetIsNullOnTheBackBufferAndTheBoundTargetOtherwise()
+    {
+        using TestGame game = new();
+        game.RunOneFrame();
+        using RenderTarget2D target = new(game.GraphicsDevice, 4, 4);
+
+        Assert.Null(game.GraphicsDevice.GetRenderTarget());
+        game.GraphicsDevice.SetRenderTarget(target);
+        Assert.Same(target, game.GraphicsDevice.GetRenderTarget());
+        game.GraphicsDevice.SetRenderTarget(null);
     }
 }

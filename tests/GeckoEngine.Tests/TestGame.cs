@@ -1,3 +1,4 @@
+using GeckoEngine.Gui.Components;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -11,13 +12,32 @@ namespace GeckoEngine.Tests;
 public class GameCollection;
 
 /// <summary>
-/// GeckoGame that keeps the back buffer of each frame before it is presented.
+/// GeckoGame that runs one update a frame and keeps the back buffer of each frame before it is
+/// presented.
 /// </summary>
 public class TestGame : GeckoGame
 {
+    public TestGame() => IsFixedTimeStep = false;
+
     public Color[] Pixels = [];
 
     public Color PixelAt(int x, int y) => Pixels[y * GraphicsDevice.PresentationParameters.BackBufferWidth + x];
+
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count; i++) RunOneFrame();
+    }
+
+    /// <summary>
+    /// Adds a window that starts ImGui's log after it ends, so the text of the windows laid out
+    /// after it in each frame is appended to the returned file.
+    /// </summary>
+    public string LogFollowingWindows()
+    {
+        string path = Path.GetTempFileName();
+        Gui.AddWindow(new ProbeWindow(this, () => { }, title: "Log") { LogPath = path });
+        return path;
+    }
 
     protected override void EndDraw()
     {
@@ -26,4 +46,34 @@ public class TestGame : GeckoGame
         GraphicsDevice.GetBackBufferData(Pixels);
         base.EndDraw();
     }
+}
+
+/// <summary>
+/// Window whose body is the given action; counts its hooks.
+/// </summary>
+public class ProbeWindow(GeckoGame game, Action layout, ImGuiWindowFlags flags = ImGuiWindowFlags.None, string title = "Probe")
+    : WindowComponent(game)
+{
+    public int FirstLayouts;
+    public int Layouts;
+    public int LastLayouts;
+    public string? LogPath;
+
+    public int WindowId => Id;
+    public override string Title => title;
+    public override ImGuiWindowFlags Flags => flags;
+    public override void BeforeFirstLayout() => FirstLayouts++;
+
+    public override void Layout()
+    {
+        Layouts++;
+        layout();
+    }
+
+    public override void AfterLayout(bool wasShown)
+    {
+        if (LogPath != null) ImGui.LogToFile(-1, LogPath);
+    }
+
+    public override void AfterLastLayout() => LastLayouts++;
 }

@@ -1,0 +1,69 @@
+using GeckoEngine.Dependencies;
+using GeckoEngine.Drawables;
+using GeckoEngine.Drawables.Shapes;
+using GeckoEngine.Extensions;
+using GeckoEngine.Graphics.Textures;
+using Xunit;
+
+namespace GeckoEngine.Tests;
+
+[Collection("Game")]
+public class DependencyTests
+{
+    private class Service;
+
+    private class DerivedService : Service;
+
+    [Fact]
+    public void AGameServiceIsFoundFromADrawableUnderRootThroughAProxyThatRefusesChanges()
+    {
+        using TestGame game = new();
+        game.RunOneFrame();
+        CompositeDrawable parent = new();
+        Box box = new();
+        parent.Add(box);
+        game.Root.Add(parent);
+
+        Assert.Same(game.Dependencies.Get<TextureLoader>(), box.Dependencies.MustGet<TextureLoader>());
+        Assert.Throws<InvalidOperationException>(() => box.Dependencies.Add(new Service()));
+        Assert.Throws<InvalidOperationException>(() => box.Dependencies.Remove<TextureLoader>());
+        Assert.Throws<InvalidOperationException>(() => box.Dependencies.RemoveImpl<TextureLoader>());
+        Assert.Throws<InvalidOperationException>(() => new Box().Dependencies);
+    }
+
+    [Fact]
+    public void LookupsAreByExactOrAssignableTypeUpTheChain()
+    {
+        SimpleDependencyNode parent = new();
+        SimpleDependencyNode child = new(parent);
+        DerivedService derived = new();
+        parent.Dependencies.Add(derived);
+
+        Assert.Null(child.Dependencies.Get<Service>());
+        Assert.False(child.Dependencies.Contains<Service>());
+        Assert.Same(derived, child.Dependencies.Get<DerivedService>());
+        Assert.Same(derived, child.Dependencies.MustGetImpl<Service>());
+        Assert.True(child.Dependencies.ContainsImpl<Service>());
+        Assert.Throws<MissingDependencyException>(() => child.Dependencies.MustGet<Service>());
+        Assert.Throws<MissingDependencyException>(() => child.Dependencies.MustContain<Service>());
+        child.Dependencies.MustContainImpl<Service>();
+    }
+
+    [Fact]
+    public void DuplicatesAreRefusedByExactTypeAndRemovingWhatIsAbsentThrows()
+    {
+        SimpleDependencyNode parent = new();
+        SimpleDependencyNode node = new(parent);
+        parent.Dependencies.Add(new Service());
+        node.Dependencies.Add(new Service());
+        node.Dependencies.Add(new DerivedService());
+
+        Assert.Throws<ArgumentException>(() => node.Dependencies.Add(new Service()));
+        Assert.Throws<ArgumentException>(() => node.Dependencies.Add(5));
+        node.Dependencies.Remove<Service>();
+        Assert.Throws<MissingDependencyException>(() => node.Dependencies.Remove<Service>());
+        node.Dependencies.RemoveImpl<Service>();
+        Assert.Throws<MissingDependencyException>(() => node.Dependencies.RemoveImpl<Service>());
+        Assert.NotNull(node.Dependencies.Get<Service>());
+    }
+}
