@@ -39,6 +39,15 @@ public class TestGame : GeckoGame
         return path;
     }
 
+    /// <summary>
+    /// Windows start from their defaults, not from what an earlier game saved.
+    /// </summary>
+    protected override unsafe void Initialize()
+    {
+        base.Initialize();
+        ImGui.GetIO().NativePtr->IniFilename = null;
+    }
+
     protected override void EndDraw()
     {
         PresentationParameters backBuffer = GraphicsDevice.PresentationParameters;
