@@ -14,7 +14,7 @@ public sealed unsafe class ImGuiRenderer : IDisposable
     /// <summary>
     /// Keys for navigation and editing; a modifier is down while either of its keys is.
     /// </summary>
-    private static readonly (ImGuiKey Key, Keys[] XnaKeys)[] KeyMap =
+    private static readonly (ImGuiKey Key, Keys[] XnaKeys)[] _keyMap =
     [
         (ImGuiKey.Tab, [Keys.Tab]), (ImGuiKey.LeftArrow, [Keys.Left]), (ImGuiKey.RightArrow, [Keys.Right]),
         (ImGuiKey.UpArrow, [Keys.Up]), (ImGuiKey.DownArrow, [Keys.Down]), (ImGuiKey.PageUp, [Keys.PageUp]),
@@ -74,7 +74,7 @@ public sealed unsafe class ImGuiRenderer : IDisposable
         _lastMouse = mouse;
 
         KeyboardState keyboard = Keyboard.GetState();
-        foreach ((ImGuiKey key, Keys[] xnaKeys) in KeyMap)
+        foreach ((ImGuiKey key, Keys[] xnaKeys) in _keyMap)
         {
             bool down = xnaKeys.Any(keyboard.IsKeyDown);
             if (down != xnaKeys.Any(_lastKeyboard.IsKeyDown)) io.AddKeyEvent(key, down);
