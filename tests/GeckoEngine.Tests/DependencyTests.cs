@@ -14,6 +14,11 @@ public class DependencyTests
 
     private class DerivedService : Service;
 
+    private class ScopeDrawable : CompositeDrawable
+    {
+        public ScopeDrawable() => CreateDependencyContainer();
+    }
+
     [Fact]
     public void AGameServiceIsFoundFromADrawableUnderRootThroughAProxyThatRefusesChanges()
     {
@@ -29,6 +34,17 @@ public class DependencyTests
         Assert.Throws<InvalidOperationException>(() => box.Dependencies.Remove<TextureLoader>());
         Assert.Throws<InvalidOperationException>(() => box.Dependencies.RemoveImpl<TextureLoader>());
         Assert.Throws<InvalidOperationException>(() => new Box().Dependencies);
+
+        // A drawable with its own container takes services for its subtree and still reaches the
+        // game's.
+        ScopeDrawable scope = new();
+        Service service = new();
+        scope.Dependencies.Add(service);
+        Box inner = new();
+        scope.Add(inner);
+        game.Root.Add(scope);
+        Assert.Same(service, inner.Dependencies.Get<Service>());
+        Assert.Same(game.Dependencies.Get<TextureLoader>(), inner.Dependencies.Get<TextureLoader>());
     }
 
     [Fact]

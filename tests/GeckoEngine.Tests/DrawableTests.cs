@@ -24,6 +24,13 @@ public class DrawableTests
 
         parent.Remove(child);
         AssertNear(new(-4, -1), Vector2.Transform(Vector2.Zero, child.DrawInfo.Matrix));
+
+        // Added elsewhere, a child leaves its previous parent.
+        parent.Add(child);
+        CompositeDrawable other = new();
+        other.Add(child);
+        Assert.Empty(parent.Children);
+        Assert.Same(other, child.Parent);
     }
 
     [Fact]

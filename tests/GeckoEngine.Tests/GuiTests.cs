@@ -57,6 +57,41 @@ public class GuiTests
     }
 
     [Fact]
+    public void AClosedCompositeNodeIsHighlightedOnHoverAndFocusedOnRightClick()
+    {
+        using TestGame game = new();
+        game.RunOneFrame();
+        CompositeDrawable closed = new() { Width = 123, Height = 45 };
+        Box inner = new() { Width = 7, Height = 9 };
+        closed.Add(inner);
+        game.Root.Add(closed);
+        game.Gui.AddWindow(new SceneHierarchyWindow(game, game.Root));
+        game.RunOneFrame();
+        HighlightDrawable highlight = game.Root.Children.OfType<HighlightDrawable>().Single();
+        ImGuiIOPtr io = ImGui.GetIO();
+
+        // The mouse goes down the tree until the drawable's row is under it. ImGui's log is not
+        // used here, since it opens closed nodes.
+        void HoverRowOf(Drawable d)
+        {
+            for (int y = 60; highlight.Size != d.Size && y < 400; y += 4)
+            {
+                io.AddMousePosEvent(120, y);
+                game.RunOneFrame();
+            }
+            Assert.Equal(d.Size, highlight.Size);
+        }
+
+        HoverRowOf(closed);
+        io.AddMouseButtonEvent(1, true);
+        game.RunOneFrame();
+        io.AddMouseButtonEvent(1, false);
+        game.RunOneFrame();
+        // Focused, the node is the open root of the tree, so its child has a row.
+        HoverRowOf(inner);
+    }
+
+    [Fact]
     public void InspectorAndTestingWindowLogTheirText()
     {
         using TestGame game = new();
@@ -68,7 +103,9 @@ public class GuiTests
         game.RunOneFrame();
 
         string[] lines = File.ReadAllLines(log);
-        Assert.Contains("X: 5", lines);
+        // ImGui's log puts text from a higher row on the current line, so the last field may run
+        // on into the next window's title.
+        Assert.Contains(lines, line => line.StartsWith("X: 5"));
         Assert.Contains("test", lines);
     }
 
@@ -131,9 +168,18 @@ public class GuiTests
             strip.Layout();
             after = ImGui.GetWindowDrawList().VtxBuffer.Size;
         }, ImGuiWindowFlags.MenuBar));
+        int withoutBar = -1;
+        game.Gui.AddWindow(new ProbeWindow(game, () =>
+        {
+            withoutBar = ImGui.GetWindowDrawList().VtxBuffer.Size;
+            strip.Layout();
+            withoutBar -= ImGui.GetWindowDrawList().VtxBuffer.Size;
+        }, title: "No bar"));
 
         game.RunOneFrame();
 
         Assert.True(after > before);
+        // Without a menu bar nothing is laid out.
+        Assert.Equal(0, withoutBar);
     }
 }

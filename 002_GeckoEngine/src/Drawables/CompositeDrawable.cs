@@ -17,9 +17,9 @@ public class CompositeDrawable : Drawable
 
     public void Add(Drawable child)
     {
+        // A child belongs to one list at a time, so it leaves its previous parent first.
+        child.Parent?.Remove(child);
         _children.Add(child);
-        // Adding does not detach the child from a previous parent, which would keep it in both
-        // lists.
         child.Parent = this;
     }
     

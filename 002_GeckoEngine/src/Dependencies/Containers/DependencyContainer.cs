@@ -1,3 +1,5 @@
+using GeckoEngine.Drawables;
+
 namespace GeckoEngine.Dependencies.Containers;
 
 /// <summary>
@@ -11,9 +13,9 @@ public class DependencyContainer : IDependencyContainer
 
     public DependencyContainer(IStoresDependencyContainer owner)
     {
-        // Owner must not expose a container yet; reading Dependencies on a parentless drawable
-        // throws here.
-        if (owner.Dependencies != null) 
+        // Owner must not expose a container yet. A drawable reads its parent's container until it
+        // has its own and keeps a second call from getting here, so it is not asked.
+        if (owner is not Drawable && owner.Dependencies != null) 
             throw new InvalidOperationException("The owner already has a container defined.");
         _owner = owner;
     }

@@ -73,31 +73,32 @@ public class SceneHierarchyWindow : WindowComponent
         }
 
         // The hash code keeps IDs apart for nodes of the same type name. Every path pops it
-        // exactly once.
+        // exactly once. A closed node is hovered, inspected and focused like an open one.
         ImGui.PushID(d.GetHashCode());
-        if (ImGui.TreeNodeEx(d.GetType().Name, flags))
+        bool open = ImGui.TreeNodeEx(d.GetType().Name, flags);
+        if (ImGui.IsItemHovered())
         {
-            if (ImGui.IsItemHovered())
+            _highlighted = true;
+            _highlight.Highlight(d);
+            if (ImGui.IsMouseDoubleClicked(ImGuiMouseButton.Left))
             {
-                _highlighted = true;
-                _highlight.Highlight(d);
-                if (ImGui.IsMouseDoubleClicked(ImGuiMouseButton.Left))
-                {
-                    var window = new DrawableInspectorWindow(_game, d);
-                    _game.Gui.AddWindow(window);
-                }
-                else if (ImGui.IsMouseClicked(ImGuiMouseButton.Right))
-                {
-                    // The current node's tree and ID are popped before the new root is drawn.
-                    // Returning skips the old node's children this frame.
-                    _root = d;
-                    ImGui.TreePop();
-                    ImGui.PopID();
-                    Node(_root, true);
-                    return;
-                }
+                var window = new DrawableInspectorWindow(_game, d);
+                _game.Gui.AddWindow(window);
             }
+            else if (ImGui.IsMouseClicked(ImGuiMouseButton.Right))
+            {
+                // The current node's tree and ID are popped before the new root is drawn.
+                // Returning skips the old node's children this frame.
+                _root = d;
+                if (open) ImGui.TreePop();
+                ImGui.PopID();
+                Node(_root, true);
+                return;
+            }
+        }
 
+        if (open)
+        {
             if (x is not null)
             {
                 foreach (var child in x.Children)
@@ -107,12 +108,8 @@ public class SceneHierarchyWindow : WindowComponent
             }
 
             ImGui.TreePop();
-            ImGui.PopID();
         }
-        else
-        {
-            ImGui.PopID();
-        }
+        ImGui.PopID();
     }
 
     public override void AfterLastLayout()

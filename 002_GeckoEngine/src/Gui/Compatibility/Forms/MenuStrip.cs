@@ -14,8 +14,9 @@ public class MenuStrip : StripItem
         
     public override void Layout()
     {
-        // Needs a window created with the menu-bar flag for ImGui to draw the bar.
-        ImGui.BeginMenuBar();
+        // Needs a window created with the menu-bar flag for ImGui to draw the bar; without an open
+        // bar nothing is laid out.
+        if (!ImGui.BeginMenuBar()) return;
         foreach (StripItem i in Items)
         {
             i.Layout();

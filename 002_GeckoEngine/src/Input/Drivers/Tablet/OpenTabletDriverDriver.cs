@@ -151,7 +151,11 @@ public class OpenTabletDriverDriver : InputDriver, IAbsolutePointer, IPressureHa
 
         foreach (InputDevice inputDevice in device.InputDevices)
         {
+            // Detection runs this again for the same devices, so earlier handlers are taken off
+            // first.
+            inputDevice.Report -= OnDeviceReport;
             inputDevice.Report += OnDeviceReport;
+            inputDevice.ConnectionStateChanged -= OnDeviceConnectionStateChanged;
             inputDevice.ConnectionStateChanged += OnDeviceConnectionStateChanged;
         }
     }
