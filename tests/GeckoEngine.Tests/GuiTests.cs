@@ -105,7 +105,7 @@ public class GuiTests
         string[] lines = File.ReadAllLines(log);
         // ImGui's log puts text from a higher row on the current line, so the last field may run
         // on into the next window's title.
-        Assert.Contains(lines, line => line.StartsWith("X: 5"));
+        Assert.Contains(lines, line => line == "X: 5" || line.StartsWith("X: 5 "));
         Assert.Contains("test", lines);
     }
 
