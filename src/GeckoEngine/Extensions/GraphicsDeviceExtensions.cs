@@ -10,11 +10,11 @@ public static class GraphicsDeviceExtensions
     public static RenderTarget2D? GetRenderTarget(this GraphicsDevice device)
     {
         RenderTarget2D? rt = null;
-        RenderTargetBinding[] targ = device.GetRenderTargets();
-        if (targ.Length != 0)
+        RenderTargetBinding[] targets = device.GetRenderTargets();
+        if (targets.Length != 0)
         {
             // Cast throws if the bound target is not a 2D render target.
-            rt = (RenderTarget2D)targ[0].RenderTarget;
+            rt = (RenderTarget2D)targets[0].RenderTarget;
         }
         return rt;
     }

@@ -23,14 +23,14 @@ public class DependencyContainer : IDependencyContainer
     private static bool ListContainsObject<T>(List<object> list, out T? obj) where T : class
     {
         // Exact type match only; a subclass instance is not returned for its base type.
-        var obj2 = list.FirstOrDefault(o => o.GetType() == typeof(T));
-        if (obj2 == null)
+        var match = list.FirstOrDefault(o => o.GetType() == typeof(T));
+        if (match == null)
         {
             obj = null;
             return false;
         }
 
-        obj = (T)obj2;
+        obj = (T)match;
         return true;
     }
     
@@ -43,14 +43,14 @@ public class DependencyContainer : IDependencyContainer
     {
         // First assignable match wins, so with several implementations the earliest added is
         // returned.
-        var obj2 = list.FirstOrDefault(o => o.GetType().IsAssignableTo(typeof(T)));
-        if (obj2 == null)
+        var match = list.FirstOrDefault(o => o.GetType().IsAssignableTo(typeof(T)));
+        if (match == null)
         {
             obj = default;
             return false;
         }
 
-        obj = (T)obj2;
+        obj = (T)match;
         return true;
     }
     

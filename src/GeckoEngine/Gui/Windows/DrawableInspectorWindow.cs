@@ -9,14 +9,14 @@ namespace GeckoEngine.Gui.Windows;
 public class DrawableInspectorWindow : WindowComponent
 {
     private readonly Drawable _drawable;
-    private readonly FrozenSet<FieldInfo> _info;
+    private readonly FrozenSet<FieldInfo> _fields;
 
     public DrawableInspectorWindow(GeckoGame game, Drawable drawable) : base(game)
     {
         _drawable = drawable;
         // Fields are read once here, so the list never changes for this window. Private fields
         // declared on base types are not returned by GetFields.
-        this._info = drawable.GetType()
+        _fields = drawable.GetType()
            .GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
            .ToFrozenSet();
     }
@@ -30,7 +30,7 @@ public class DrawableInspectorWindow : WindowComponent
 
     public override void Layout()
     {
-        foreach (var field in _info)
+        foreach (var field in _fields)
         {
             // Values are read again every frame; a null value shows as "<null>".
             var fieldValue = field.GetValue(_drawable)?.ToString() ?? "<null>";

@@ -65,11 +65,10 @@ public class SceneHierarchyWindow : WindowComponent
         var flags = ImGuiTreeNodeFlags.OpenOnArrow;
         if (root) flags |= ImGuiTreeNodeFlags.DefaultOpen;
         // Drawables that are not composite become leaves with no expand arrow.
-        var x = d as CompositeDrawable;
-        if (x is null)
+        var composite = d as CompositeDrawable;
+        if (composite is null)
         {
             flags |= ImGuiTreeNodeFlags.Leaf;
-            x = null;
         }
 
         // The hash code keeps IDs apart for nodes of the same type name. Every path pops it
@@ -99,9 +98,9 @@ public class SceneHierarchyWindow : WindowComponent
 
         if (open)
         {
-            if (x is not null)
+            if (composite is not null)
             {
-                foreach (var child in x.Children)
+                foreach (var child in composite.Children)
                 {
                     Node(child);
                 }
