@@ -78,7 +78,7 @@ public partial class ImGuiManager : DrawableGameComponent
         if(_latestDrawData is null) return;   // first frame
         
         if(ShouldDraw)
-            _renderer.Draw(_latestDrawData!.Value);
+            _renderer.Draw(_latestDrawData.Value);
     }
     
     public override void Update(GameTime gameTime)

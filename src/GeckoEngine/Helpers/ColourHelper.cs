@@ -45,9 +45,9 @@ public static class ColourHelper
         float modAmount = 1.0f + amount;
         
         return new Color(
-            (int) (byte) Math.Min(byte.MaxValue, color.R * modAmount),
-            (int) (byte) Math.Min(byte.MaxValue, color.G * modAmount),
-            (int) (byte) Math.Min(byte.MaxValue, color.B * modAmount),
+            (byte) Math.Min(byte.MaxValue, color.R * modAmount),
+            (byte) Math.Min(byte.MaxValue, color.G * modAmount),
+            (byte) Math.Min(byte.MaxValue, color.B * modAmount),
             color.A
             );
     }
@@ -59,9 +59,9 @@ public static class ColourHelper
         amount *= 0.5f;
         
         return new Color(
-            (int) (byte) Math.Min(byte.MaxValue, color.R * (1f + 0.5f * amount) + 255 * amount),
-            (int) (byte) Math.Min(byte.MaxValue, color.G * (1f + 0.5f * amount) + 255 * amount),
-            (int) (byte) Math.Min(byte.MaxValue, color.B * (1f + 0.5f * amount) + 255 * amount),
+            (byte) Math.Min(byte.MaxValue, color.R * (1f + 0.5f * amount) + byte.MaxValue * amount),
+            (byte) Math.Min(byte.MaxValue, color.G * (1f + 0.5f * amount) + byte.MaxValue * amount),
+            (byte) Math.Min(byte.MaxValue, color.B * (1f + 0.5f * amount) + byte.MaxValue * amount),
             color.A
         );
     }
@@ -73,9 +73,9 @@ public static class ColourHelper
         float modAmount = 1.0f - amount;
         
         return new Color(
-            (int) (byte) Math.Min(byte.MaxValue, color.R * modAmount),
-            (int) (byte) Math.Min(byte.MaxValue, color.G * modAmount),
-            (int) (byte) Math.Min(byte.MaxValue, color.B * modAmount),
+            (byte) Math.Min(byte.MaxValue, color.R * modAmount),
+            (byte) Math.Min(byte.MaxValue, color.G * modAmount),
+            (byte) Math.Min(byte.MaxValue, color.B * modAmount),
             color.A
         );
     }
@@ -91,5 +91,5 @@ public static class ColourHelper
     );
     
     public static System.Drawing.Color ColourLerp(System.Drawing.Color first, System.Drawing.Color second, float weight)
-        => System.Drawing.Color.FromArgb((int) (byte) MathHelper.Lerp(first.A, second.A, weight), (int) (byte) MathHelper.Lerp(first.R, second.R, weight), (int) (byte) MathHelper.Lerp(first.G, second.G, weight), (int) (byte) MathHelper.Lerp(first.B, second.B, weight));
+        => System.Drawing.Color.FromArgb((byte) MathHelper.Lerp(first.A, second.A, weight), (byte) MathHelper.Lerp(first.R, second.R, weight), (byte) MathHelper.Lerp(first.G, second.G, weight), (byte) MathHelper.Lerp(first.B, second.B, weight));
 }
