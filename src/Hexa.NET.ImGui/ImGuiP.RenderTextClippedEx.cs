@@ -20,40 +20,40 @@ public static partial class ImGuiP
         // while the renderer reads it.
         fixed (byte* textPtr = &text)
         {
-            // A null end string leaves this pointer null and the offset 0, so nothing is allocated
+            // A null end string leaves this pointer null and the count 0, so nothing is allocated
             // and nothing is freed.
             byte* textEndPtr = default;
-            int textEndOffset = 0;
+            int textEndByteCount = 0;
             if (textEnd != null)
             {
                 // This is the byte count without a terminator; the buffer below gets one extra
                 // byte for the zero. For example, "héllo" encodes to 6 bytes and gets a 7-byte
                 // buffer.
-                textEndOffset = Utils.GetByteCountUTF8(textEnd);
+                textEndByteCount = Utils.GetByteCountUTF8(textEnd);
                 // The same comparison decides the free after the call. Both checks must use the
                 // same threshold, or a stack buffer would be freed or a heap buffer leaked.
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
-                    textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                    textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                 }
                 else
                 {
                     // Stack memory lives until the method returns, not until this block ends, so
                     // the pointer is still valid at the native call.
-                    byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                    byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                     textEndPtr = textEndPtrStack;
                 }
-                int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
+                int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
                 // The terminator goes at the length the encoder reports, which is at most the
                 // counted size, so it stays inside the N+1 buffer.
-                textEndPtr[textEndOffsetNative] = 0;
+                textEndPtr[textEndOffset] = 0;
             }
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
                 // Frees only after the native call, because the renderer reads the buffer during
                 // the call. Only buffers that came from Utils.Alloc are freed.
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textEndPtr);
                 }
@@ -69,27 +69,27 @@ public static partial class ImGuiP
         fixed (byte* textPtr = &text)
         {
             byte* textEndPtr = default;
-            int textEndOffset = 0;
+            int textEndByteCount = 0;
             if (textEnd != null)
             {
-                textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
-                    textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                    textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                 }
                 else
                 {
-                    byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                    byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                     textEndPtr = textEndPtrStack;
                 }
-                int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                textEndPtr[textEndOffsetNative] = 0;
+                int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                textEndPtr[textEndOffset] = 0;
             }
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 // With no alignment argument, (0, 0) is passed for it.
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textEndPtr);
                 }
@@ -142,29 +142,29 @@ public static partial class ImGuiP
         fixed (byte* textPtr = &text.GetPinnableReference())
         {
             byte* textEndPtr = default;
-            int textEndOffset = 0;
+            int textEndByteCount = 0;
             if (textEnd != null)
             {
-                textEndOffset = Utils.GetByteCountUTF8(textEnd);
+                textEndByteCount = Utils.GetByteCountUTF8(textEnd);
                 // At or above MaxStackallocSize the buffer comes from the heap and must be
                 // released after the call. Smaller sizes use the stack.
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
-                    textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                    textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                 }
                 else
                 {
-                    byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                    byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                     textEndPtr = textEndPtrStack;
                 }
-                int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                textEndPtr[textEndOffsetNative] = 0;
+                int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                textEndPtr[textEndOffset] = 0;
             }
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
                 // This mirrors the allocation test so that only heap buffers are freed.
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textEndPtr);
                 }
@@ -180,26 +180,26 @@ public static partial class ImGuiP
         fixed (byte* textPtr = &text.GetPinnableReference())
         {
             byte* textEndPtr = default;
-            int textEndOffset = 0;
+            int textEndByteCount = 0;
             if (textEnd != null)
             {
-                textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
-                    textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                    textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                 }
                 else
                 {
-                    byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                    byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                     textEndPtr = textEndPtrStack;
                 }
-                int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                textEndPtr[textEndOffsetNative] = 0;
+                int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                textEndPtr[textEndOffset] = 0;
             }
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textEndPtr);
                 }
@@ -214,23 +214,23 @@ public static partial class ImGuiP
     public static unsafe void RenderTextClippedEx(ImDrawListPtr drawList, Vector2 posMin, Vector2 posMax, string? text, ref byte textEnd, Vector2* textSizeIfKnown, Vector2 align, ref ImRect clipRect)
     {
         byte* textPtr = default;
-        int textOffset = 0;
+        int textByteCount = 0;
         if (text != null)
         {
             // The buffer gets count + 1 bytes so there is room for the terminator written below.
-            textOffset = Utils.GetByteCountUTF8(text);
-            if (textOffset >= Utils.MaxStackallocSize)
+            textByteCount = Utils.GetByteCountUTF8(text);
+            if (textByteCount >= Utils.MaxStackallocSize)
             {
-                textPtr = Utils.Alloc<byte>(textOffset + 1);
+                textPtr = Utils.Alloc<byte>(textByteCount + 1);
             }
             else
             {
-                byte* textPtrStack = stackalloc byte[textOffset + 1];
+                byte* textPtrStack = stackalloc byte[textByteCount + 1];
                 textPtr = textPtrStack;
             }
-            int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
+            int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
             // The zero is written at the encoder's reported length, not at the counted size.
-            textPtr[textOffsetNative] = 0;
+            textPtr[textOffset] = 0;
         }
         // The end byte is pinned only after the text buffer exists. Its lifetime covers the native
         // call.
@@ -241,7 +241,7 @@ public static partial class ImGuiP
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
                 // Only the heap-allocated text buffer is released; stack memory goes away with the
                 // frame.
-                if (textOffset >= Utils.MaxStackallocSize)
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textPtr);
                 }
@@ -255,28 +255,28 @@ public static partial class ImGuiP
     public static unsafe void RenderTextClippedEx(ImDrawListPtr drawList, Vector2 posMin, Vector2 posMax, string? text, ref byte textEnd, Vector2* textSizeIfKnown, ref ImRect clipRect)
     {
         byte* textPtr = default;
-        int textOffset = 0;
+        int textByteCount = 0;
         if (text != null)
         {
-            textOffset = Utils.GetByteCountUTF8(text);
-            if (textOffset >= Utils.MaxStackallocSize)
+            textByteCount = Utils.GetByteCountUTF8(text);
+            if (textByteCount >= Utils.MaxStackallocSize)
             {
-                textPtr = Utils.Alloc<byte>(textOffset + 1);
+                textPtr = Utils.Alloc<byte>(textByteCount + 1);
             }
             else
             {
-                byte* textPtrStack = stackalloc byte[textOffset + 1];
+                byte* textPtrStack = stackalloc byte[textByteCount + 1];
                 textPtr = textPtrStack;
             }
-            int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-            textPtr[textOffsetNative] = 0;
+            int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+            textPtr[textOffset] = 0;
         }
         fixed (byte* textEndPtr = &textEnd)
         {
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                if (textOffset >= Utils.MaxStackallocSize)
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textPtr);
                 }
@@ -290,28 +290,28 @@ public static partial class ImGuiP
     public static unsafe void RenderTextClippedEx(ImDrawListPtr drawList, Vector2 posMin, Vector2 posMax, string? text, ReadOnlySpan<byte> textEnd, Vector2* textSizeIfKnown, Vector2 align, ref ImRect clipRect)
     {
         byte* textPtr = default;
-        int textOffset = 0;
+        int textByteCount = 0;
         if (text != null)
         {
-            textOffset = Utils.GetByteCountUTF8(text);
-            if (textOffset >= Utils.MaxStackallocSize)
+            textByteCount = Utils.GetByteCountUTF8(text);
+            if (textByteCount >= Utils.MaxStackallocSize)
             {
-                textPtr = Utils.Alloc<byte>(textOffset + 1);
+                textPtr = Utils.Alloc<byte>(textByteCount + 1);
             }
             else
             {
-                byte* textPtrStack = stackalloc byte[textOffset + 1];
+                byte* textPtrStack = stackalloc byte[textByteCount + 1];
                 textPtr = textPtrStack;
             }
-            int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-            textPtr[textOffsetNative] = 0;
+            int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+            textPtr[textOffset] = 0;
         }
         fixed (byte* textEndPtr = &textEnd.GetPinnableReference())
         {
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
-                if (textOffset >= Utils.MaxStackallocSize)
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textPtr);
                 }
@@ -325,28 +325,28 @@ public static partial class ImGuiP
     public static unsafe void RenderTextClippedEx(ImDrawListPtr drawList, Vector2 posMin, Vector2 posMax, string? text, ReadOnlySpan<byte> textEnd, Vector2* textSizeIfKnown, ref ImRect clipRect)
     {
         byte* textPtr = default;
-        int textOffset = 0;
+        int textByteCount = 0;
         if (text != null)
         {
-            textOffset = Utils.GetByteCountUTF8(text);
-            if (textOffset >= Utils.MaxStackallocSize)
+            textByteCount = Utils.GetByteCountUTF8(text);
+            if (textByteCount >= Utils.MaxStackallocSize)
             {
-                textPtr = Utils.Alloc<byte>(textOffset + 1);
+                textPtr = Utils.Alloc<byte>(textByteCount + 1);
             }
             else
             {
-                byte* textPtrStack = stackalloc byte[textOffset + 1];
+                byte* textPtrStack = stackalloc byte[textByteCount + 1];
                 textPtr = textPtrStack;
             }
-            int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-            textPtr[textOffsetNative] = 0;
+            int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+            textPtr[textOffset] = 0;
         }
         fixed (byte* textEndPtr = &textEnd.GetPinnableReference())
         {
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 RenderTextClippedExNative((ImDrawList*)drawList, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                if (textOffset >= Utils.MaxStackallocSize)
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textPtr);
                 }
@@ -446,55 +446,55 @@ public static partial class ImGuiP
         fixed (ImDrawList* drawListPtr = &drawList)
         {
             byte* textPtr = default;
-            int textOffset = 0;
+            int textByteCount = 0;
             if (text != null)
             {
                 // Text and end are sized separately, so one can be on the heap while the other is
                 // on the stack.
-                textOffset = Utils.GetByteCountUTF8(text);
-                if (textOffset >= Utils.MaxStackallocSize)
+                textByteCount = Utils.GetByteCountUTF8(text);
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
-                    textPtr = Utils.Alloc<byte>(textOffset + 1);
+                    textPtr = Utils.Alloc<byte>(textByteCount + 1);
                 }
                 else
                 {
-                    byte* textPtrStack = stackalloc byte[textOffset + 1];
+                    byte* textPtrStack = stackalloc byte[textByteCount + 1];
                     textPtr = textPtrStack;
                 }
-                int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-                textPtr[textOffsetNative] = 0;
+                int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+                textPtr[textOffset] = 0;
             }
             byte* textEndPtr = default;
-            int textEndOffset = 0;
+            int textEndByteCount = 0;
             if (textEnd != null)
             {
                 // The end buffer is sized on its own. Its threshold test must match the one at its
                 // free below.
-                textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
-                    textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                    textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                 }
                 else
                 {
-                    byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                    byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                     textEndPtr = textEndPtrStack;
                 }
-                int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                textEndPtr[textEndOffsetNative] = 0;
+                int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                textEndPtr[textEndOffset] = 0;
             }
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
                 // Each buffer is freed by its own check. The order does not matter, because the
                 // two buffers are independent allocations.
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textEndPtr);
                 }
                 // The text buffer is freed only if it came from the heap; a null text leaves the
-                // offset at 0 and skips this.
-                if (textOffset >= Utils.MaxStackallocSize)
+                // count at 0 and skips this.
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textPtr);
                 }
@@ -510,49 +510,49 @@ public static partial class ImGuiP
         fixed (ImDrawList* drawListPtr = &drawList)
         {
             byte* textPtr = default;
-            int textOffset = 0;
+            int textByteCount = 0;
             if (text != null)
             {
-                textOffset = Utils.GetByteCountUTF8(text);
-                if (textOffset >= Utils.MaxStackallocSize)
+                textByteCount = Utils.GetByteCountUTF8(text);
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
-                    textPtr = Utils.Alloc<byte>(textOffset + 1);
+                    textPtr = Utils.Alloc<byte>(textByteCount + 1);
                 }
                 else
                 {
-                    byte* textPtrStack = stackalloc byte[textOffset + 1];
+                    byte* textPtrStack = stackalloc byte[textByteCount + 1];
                     textPtr = textPtrStack;
                 }
-                int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-                textPtr[textOffsetNative] = 0;
+                int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+                textPtr[textOffset] = 0;
             }
             byte* textEndPtr = default;
-            int textEndOffset = 0;
+            int textEndByteCount = 0;
             if (textEnd != null)
             {
-                textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
-                    textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                    textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                 }
                 else
                 {
-                    byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                    byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                     textEndPtr = textEndPtrStack;
                 }
-                int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                textEndPtr[textEndOffsetNative] = 0;
+                int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                textEndPtr[textEndOffset] = 0;
             }
             fixed (ImRect* clipRectPtr = &clipRect)
             {
                 // Both temporary buffers must stay alive until this call returns; they are freed
                 // only after it.
                 RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                if (textEndOffset >= Utils.MaxStackallocSize)
+                if (textEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textEndPtr);
                 }
-                if (textOffset >= Utils.MaxStackallocSize)
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(textPtr);
                 }
@@ -610,27 +610,27 @@ public static partial class ImGuiP
             fixed (byte* textPtr = &text)
             {
                 byte* textEndPtr = default;
-                int textEndOffset = 0;
+                int textEndByteCount = 0;
                 if (textEnd != null)
                 {
-                    textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
-                        textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                        textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                     }
                     else
                     {
-                        byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                        byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                         textEndPtr = textEndPtrStack;
                     }
-                    int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                    textEndPtr[textEndOffsetNative] = 0;
+                    int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                    textEndPtr[textEndOffset] = 0;
                 }
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
                     // This frees only the heap case, using the same threshold as the allocation.
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textEndPtr);
                     }
@@ -649,26 +649,26 @@ public static partial class ImGuiP
             fixed (byte* textPtr = &text)
             {
                 byte* textEndPtr = default;
-                int textEndOffset = 0;
+                int textEndByteCount = 0;
                 if (textEnd != null)
                 {
-                    textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
-                        textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                        textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                     }
                     else
                     {
-                        byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                        byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                         textEndPtr = textEndPtrStack;
                     }
-                    int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                    textEndPtr[textEndOffsetNative] = 0;
+                    int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                    textEndPtr[textEndOffset] = 0;
                 }
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textEndPtr);
                     }
@@ -727,26 +727,26 @@ public static partial class ImGuiP
             fixed (byte* textPtr = &text.GetPinnableReference())
             {
                 byte* textEndPtr = default;
-                int textEndOffset = 0;
+                int textEndByteCount = 0;
                 if (textEnd != null)
                 {
-                    textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
-                        textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                        textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                     }
                     else
                     {
-                        byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                        byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                         textEndPtr = textEndPtrStack;
                     }
-                    int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                    textEndPtr[textEndOffsetNative] = 0;
+                    int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                    textEndPtr[textEndOffset] = 0;
                 }
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textEndPtr);
                     }
@@ -765,26 +765,26 @@ public static partial class ImGuiP
             fixed (byte* textPtr = &text.GetPinnableReference())
             {
                 byte* textEndPtr = default;
-                int textEndOffset = 0;
+                int textEndByteCount = 0;
                 if (textEnd != null)
                 {
-                    textEndOffset = Utils.GetByteCountUTF8(textEnd);
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    textEndByteCount = Utils.GetByteCountUTF8(textEnd);
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
-                        textEndPtr = Utils.Alloc<byte>(textEndOffset + 1);
+                        textEndPtr = Utils.Alloc<byte>(textEndByteCount + 1);
                     }
                     else
                     {
-                        byte* textEndPtrStack = stackalloc byte[textEndOffset + 1];
+                        byte* textEndPtrStack = stackalloc byte[textEndByteCount + 1];
                         textEndPtr = textEndPtrStack;
                     }
-                    int textEndOffsetNative = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndOffset);
-                    textEndPtr[textEndOffsetNative] = 0;
+                    int textEndOffset = Utils.EncodeStringUTF8(textEnd, textEndPtr, textEndByteCount);
+                    textEndPtr[textEndOffset] = 0;
                 }
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                    if (textEndOffset >= Utils.MaxStackallocSize)
+                    if (textEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textEndPtr);
                     }
@@ -801,28 +801,28 @@ public static partial class ImGuiP
         fixed (ImDrawList* drawListPtr = &drawList)
         {
             byte* textPtr = default;
-            int textOffset = 0;
+            int textByteCount = 0;
             if (text != null)
             {
-                textOffset = Utils.GetByteCountUTF8(text);
-                if (textOffset >= Utils.MaxStackallocSize)
+                textByteCount = Utils.GetByteCountUTF8(text);
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
-                    textPtr = Utils.Alloc<byte>(textOffset + 1);
+                    textPtr = Utils.Alloc<byte>(textByteCount + 1);
                 }
                 else
                 {
-                    byte* textPtrStack = stackalloc byte[textOffset + 1];
+                    byte* textPtrStack = stackalloc byte[textByteCount + 1];
                     textPtr = textPtrStack;
                 }
-                int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-                textPtr[textOffsetNative] = 0;
+                int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+                textPtr[textOffset] = 0;
             }
             fixed (byte* textEndPtr = &textEnd)
             {
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
-                    if (textOffset >= Utils.MaxStackallocSize)
+                    if (textByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textPtr);
                     }
@@ -839,28 +839,28 @@ public static partial class ImGuiP
         fixed (ImDrawList* drawListPtr = &drawList)
         {
             byte* textPtr = default;
-            int textOffset = 0;
+            int textByteCount = 0;
             if (text != null)
             {
-                textOffset = Utils.GetByteCountUTF8(text);
-                if (textOffset >= Utils.MaxStackallocSize)
+                textByteCount = Utils.GetByteCountUTF8(text);
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
-                    textPtr = Utils.Alloc<byte>(textOffset + 1);
+                    textPtr = Utils.Alloc<byte>(textByteCount + 1);
                 }
                 else
                 {
-                    byte* textPtrStack = stackalloc byte[textOffset + 1];
+                    byte* textPtrStack = stackalloc byte[textByteCount + 1];
                     textPtr = textPtrStack;
                 }
-                int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-                textPtr[textOffsetNative] = 0;
+                int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+                textPtr[textOffset] = 0;
             }
             fixed (byte* textEndPtr = &textEnd)
             {
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                    if (textOffset >= Utils.MaxStackallocSize)
+                    if (textByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textPtr);
                     }
@@ -877,28 +877,28 @@ public static partial class ImGuiP
         fixed (ImDrawList* drawListPtr = &drawList)
         {
             byte* textPtr = default;
-            int textOffset = 0;
+            int textByteCount = 0;
             if (text != null)
             {
-                textOffset = Utils.GetByteCountUTF8(text);
-                if (textOffset >= Utils.MaxStackallocSize)
+                textByteCount = Utils.GetByteCountUTF8(text);
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
-                    textPtr = Utils.Alloc<byte>(textOffset + 1);
+                    textPtr = Utils.Alloc<byte>(textByteCount + 1);
                 }
                 else
                 {
-                    byte* textPtrStack = stackalloc byte[textOffset + 1];
+                    byte* textPtrStack = stackalloc byte[textByteCount + 1];
                     textPtr = textPtrStack;
                 }
-                int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-                textPtr[textOffsetNative] = 0;
+                int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+                textPtr[textOffset] = 0;
             }
             fixed (byte* textEndPtr = &textEnd.GetPinnableReference())
             {
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, align, clipRectPtr);
-                    if (textOffset >= Utils.MaxStackallocSize)
+                    if (textByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textPtr);
                     }
@@ -915,28 +915,28 @@ public static partial class ImGuiP
         fixed (ImDrawList* drawListPtr = &drawList)
         {
             byte* textPtr = default;
-            int textOffset = 0;
+            int textByteCount = 0;
             if (text != null)
             {
-                textOffset = Utils.GetByteCountUTF8(text);
-                if (textOffset >= Utils.MaxStackallocSize)
+                textByteCount = Utils.GetByteCountUTF8(text);
+                if (textByteCount >= Utils.MaxStackallocSize)
                 {
-                    textPtr = Utils.Alloc<byte>(textOffset + 1);
+                    textPtr = Utils.Alloc<byte>(textByteCount + 1);
                 }
                 else
                 {
-                    byte* textPtrStack = stackalloc byte[textOffset + 1];
+                    byte* textPtrStack = stackalloc byte[textByteCount + 1];
                     textPtr = textPtrStack;
                 }
-                int textOffsetNative = Utils.EncodeStringUTF8(text, textPtr, textOffset);
-                textPtr[textOffsetNative] = 0;
+                int textOffset = Utils.EncodeStringUTF8(text, textPtr, textByteCount);
+                textPtr[textOffset] = 0;
             }
             fixed (byte* textEndPtr = &textEnd.GetPinnableReference())
             {
                 fixed (ImRect* clipRectPtr = &clipRect)
                 {
                     RenderTextClippedExNative(drawListPtr, posMin, posMax, textPtr, textEndPtr, textSizeIfKnown, new System.Numerics.Vector2(0f, 0f), clipRectPtr);
-                    if (textOffset >= Utils.MaxStackallocSize)
+                    if (textByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(textPtr);
                     }
