@@ -76,7 +76,7 @@ namespace Hexa.NET.ImGui
                 // Decode while every pin is held and before any buffer is freed, so the native
                 // result is read while all memory it could point into is still live. The returned
                 // string is managed and does not depend on these buffers.
-                var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                 // Free only under the exact test that chose Utils.Alloc. A stackalloc buffer must
                 // never reach Utils.Free, and a heap buffer skipped here is never released. Change
                 // the allocation test and both free tests together.
@@ -90,7 +90,7 @@ namespace Hexa.NET.ImGui
                     Utils.Free(needlePtr);
                 }
 
-                return __result0;
+                return result;
             }
         }
 
@@ -189,13 +189,13 @@ namespace Hexa.NET.ImGui
 
                 // The raw pointer is captured before needleEnd's buffer is released, and nothing
                 // reads through it after the free.
-                var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                 if (needleEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(needleEndPtr);
                 }
 
-                return __result0;
+                return result;
             }
         }
 
@@ -227,13 +227,13 @@ namespace Hexa.NET.ImGui
                     needleEndPtr[needleEndOffset] = 0;
                 }
 
-                var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                 if (needleEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(needleEndPtr);
                 }
 
-                return __result0;
+                return result;
             }
         }
 
@@ -322,13 +322,13 @@ namespace Hexa.NET.ImGui
                     needleEndPtr[needleEndOffset] = 0;
                 }
 
-                var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                 if (needleEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(needleEndPtr);
                 }
 
-                return __result0;
+                return result;
             }
         }
 
@@ -360,13 +360,13 @@ namespace Hexa.NET.ImGui
                     needleEndPtr[needleEndOffset] = 0;
                 }
 
-                var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                 if (needleEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(needleEndPtr);
                 }
 
-                return __result0;
+                return result;
             }
         }
 
@@ -401,13 +401,13 @@ namespace Hexa.NET.ImGui
                 // moved by the garbage collector, so opening this pin later does not affect it.
                 fixed (byte* needleEndPtr = &needleEnd)
                 {
-                    var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                    var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                     if (needleByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(needlePtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -441,13 +441,13 @@ namespace Hexa.NET.ImGui
 
                 fixed (byte* needleEndPtr = &needleEnd)
                 {
-                    var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                    var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                     if (needleByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(needlePtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -481,13 +481,13 @@ namespace Hexa.NET.ImGui
 
                 fixed (byte* needleEndPtr = &needleEnd.GetPinnableReference())
                 {
-                    var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                    var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                     if (needleByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(needlePtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -521,13 +521,13 @@ namespace Hexa.NET.ImGui
 
                 fixed (byte* needleEndPtr = &needleEnd.GetPinnableReference())
                 {
-                    var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                    var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                     if (needleByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(needlePtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -577,7 +577,7 @@ namespace Hexa.NET.ImGui
                     needleEndPtr[needleEndOffset] = 0;
                 }
 
-                var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                 // Each free test is independent, so one call can mix a heap buffer for one string
                 // with a stack buffer for the other.
                 if (needleEndByteCount >= Utils.MaxStackallocSize)
@@ -590,7 +590,7 @@ namespace Hexa.NET.ImGui
                     Utils.Free(needlePtr);
                 }
 
-                return __result0;
+                return result;
             }
         }
 
@@ -639,7 +639,7 @@ namespace Hexa.NET.ImGui
                     needleEndPtr[needleEndOffset] = 0;
                 }
 
-                var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                 if (needleEndByteCount >= Utils.MaxStackallocSize)
                 {
                     Utils.Free(needleEndPtr);
@@ -650,7 +650,7 @@ namespace Hexa.NET.ImGui
                     Utils.Free(needlePtr);
                 }
 
-                return __result0;
+                return result;
             }
         }
 
@@ -685,7 +685,7 @@ namespace Hexa.NET.ImGui
                 fixed (byte* needlePtr = &needle)
                 fixed (byte* needleEndPtr = &needleEnd)
                 {
-                    var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                    var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                     // haystackEnd is the only string argument converted in this overload, so its
                     // buffer is the only one that may need freeing.
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
@@ -693,7 +693,7 @@ namespace Hexa.NET.ImGui
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -728,13 +728,13 @@ namespace Hexa.NET.ImGui
                 {
                     // The decode runs before the free below, and the order matters whenever the
                     // result points into memory released there.
-                    var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                    var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -768,13 +768,13 @@ namespace Hexa.NET.ImGui
                 fixed (byte* needlePtr = &needle)
                 fixed (byte* needleEndPtr = &needleEnd.GetPinnableReference())
                 {
-                    var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                    var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -807,13 +807,13 @@ namespace Hexa.NET.ImGui
                 fixed (byte* needlePtr = &needle)
                 fixed (byte* needleEndPtr = &needleEnd.GetPinnableReference())
                 {
-                    var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                    var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -864,7 +864,7 @@ namespace Hexa.NET.ImGui
                         needleEndPtr[needleEndOffset] = 0;
                     }
 
-                    var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                    var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                     // Both strings were converted here, each with its own allocation decision.
                     // Each needs its own matching free test.
                     if (needleEndByteCount >= Utils.MaxStackallocSize)
@@ -877,7 +877,7 @@ namespace Hexa.NET.ImGui
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -928,7 +928,7 @@ namespace Hexa.NET.ImGui
                         needleEndPtr[needleEndOffset] = 0;
                     }
 
-                    var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                    var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                     if (needleEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(needleEndPtr);
@@ -939,7 +939,7 @@ namespace Hexa.NET.ImGui
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -973,13 +973,13 @@ namespace Hexa.NET.ImGui
                 fixed (byte* needlePtr = &needle.GetPinnableReference())
                 fixed (byte* needleEndPtr = &needleEnd)
                 {
-                    var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                    var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -1012,13 +1012,13 @@ namespace Hexa.NET.ImGui
                 fixed (byte* needlePtr = &needle.GetPinnableReference())
                 fixed (byte* needleEndPtr = &needleEnd)
                 {
-                    var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                    var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -1054,13 +1054,13 @@ namespace Hexa.NET.ImGui
                 {
                     // Call first and free afterward. Freeing haystackEnd before the call would
                     // hand native code a released buffer.
-                    var __result0 = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
+                    var result = ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr);
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
@@ -1094,13 +1094,13 @@ namespace Hexa.NET.ImGui
                 fixed (byte* needlePtr = &needle.GetPinnableReference())
                 fixed (byte* needleEndPtr = &needleEnd.GetPinnableReference())
                 {
-                    var __result0 = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
+                    var result = Utils.DecodeStringUTF8(ImStristrNative(haystackPtr, haystackEndPtr, needlePtr, needleEndPtr));
                     if (haystackEndByteCount >= Utils.MaxStackallocSize)
                     {
                         Utils.Free(haystackEndPtr);
                     }
 
-                    return __result0;
+                    return result;
                 }
             }
         }
